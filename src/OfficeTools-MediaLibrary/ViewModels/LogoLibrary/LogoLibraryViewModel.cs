@@ -6,8 +6,7 @@ using Talrotro.OfficeTools.Infrastructure.Common.Contracts;
 using Talrotro.OfficeTools.Infrastructure.Common.Extensions;
 using Talrotro.OfficeTools.Infrastructure.Common.Types;
 using Talrotro.OfficeTools.Infrastructure.Preferences;
-using Talrotro.OfficeTools.MediaLibrary.Services;
-using Talrotro.OfficeTools.MediaLibrary.ViewModels.Factory;
+using IContainer = Talrotro.OfficeTools.Infrastructure.Common.Contracts.IContainer;
 
 namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.LogoLibrary
 {

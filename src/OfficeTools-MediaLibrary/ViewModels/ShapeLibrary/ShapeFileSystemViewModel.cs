@@ -59,7 +59,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 			if (this.mediaCacheManager.Deserialize(fileSystemInfo, ref observableCollection, OfficeApplicationType.PowerPoint))
 			{
 				base.Items = observableCollection;
-				using (ObservableCollection<ItemViewModel>.Enumerator enumerator = base.Items.GetEnumerator())
+				using (System.Collections.Generic.IEnumerator<ItemViewModel> enumerator = base.Items.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{

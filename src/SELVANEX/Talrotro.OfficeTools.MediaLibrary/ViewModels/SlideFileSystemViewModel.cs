@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -9,6 +10,9 @@ using System.Windows.Media.Imaging;
 using Talrotro.OfficeTools.Infrastructure.Common.Extensions;
 using Talrotro.OfficeTools.Infrastructure.Common.Types;
 using Talrotro.OfficeTools.Infrastructure.Office.Contracts;
+using Talrotro.OfficeTools.Infrastructure.Preferences;
+using Talrotro.OfficeTools.MediaLibrary.Caching;
+using Talrotro.Util.ServiceAdapters;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using Point = System.Drawing.Point;
@@ -17,6 +21,78 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
 {
     public class SlideFileSystemViewModel: FileSystemViewModel
     {
+        public SlideFileSystemViewModel(FileSystemInfo fileSystemInfo, IPowerPointComponent pptComponent)
+            : base(fileSystemInfo, PreferencesManager.Instance.Preferences.SlideLibraryPreferences.TemplateFolderPath)
+        {
+            var preferences = PreferencesManager.Instance.Preferences.SlideLibraryPreferences;
+            bool isRunningOutOfProcess = this.RunningOutOfProcess(pptComponent);
+            ObservableCollection<ItemViewModel> items = this.Items;
+
+            // In process, reuse the slides already read.
+            if (!isRunningOutOfProcess &&
+                SlidesInMemoryHolder.Instance.isInitialized(preferences.TemplateFolderPath, preferences.PresentationFolderPath) &&
+                SlidesInMemoryHolder.Instance.getItems(fileSystemInfo, ref items))
+            {
+                this.Items = items;
+                return;
+            }
+
+            if (this.mediaCacheManager != null && this.mediaCacheManager.Deserialize(fileSystemInfo, ref items, OfficeApplicationType.PowerPoint))
+            {
+                // The cached slides get their commands again.
+                this.Items = items;
+                foreach (var item in this.Items)
+                {
+                    item.Command = CreateDelegateCommand(pptComponent, item, item.SlideIndex);
+                }
+            }
+            else
+            {
+                // Open the presentation read-only and without a window, and make an item a slide.
+                Presentation presentation = null;
+                this.SynchronizationContext.Send(obj =>
+                {
+                    try
+                    {
+                        pptComponent.RentOfficeApplicationInstance<Application>(pptApp =>
+                        {
+                            presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
+                        });
+                    }
+                    catch (Exception e)
+                    {
+                        e.Log(MethodInfo.GetCurrentMethod());
+                    }
+                }, null);
+                if (presentation == null)
+                {
+                    return;
+                }
+
+                Slides slides = presentation.Slides;
+                for (int slideIndex = 1; slideIndex <= slides.Count; slideIndex++)
+                {
+                    Slide slide = slides[slideIndex];
+                    ItemViewModel slideVM = AddItemViewModel(slide, this.FileSystemInfo, this.SynchronizationContext, slide.Name, null, this.Items, slideIndex, 0);
+                    slideVM.Command = CreateDelegateCommand(pptComponent, slideVM, slideIndex);
+                    slide.Release();
+                }
+
+                slides.Release();
+                this.SynchronizationContext.Send(obj => presentation.Close(), null);
+                presentation.Release();
+                if (this.mediaCacheManager != null)
+                {
+                    this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items);
+                }
+            }
+
+            if (!isRunningOutOfProcess)
+            {
+                SlidesInMemoryHolder.Instance.insertItems(fileSystemInfo, ref items, preferences.TemplateFolderPath, preferences.PresentationFolderPath);
+            }
+        }
+
         private DelegateCommand CreateDelegateCommand(IPowerPointComponent pptComponent, ItemViewModel slideVM, int insertIndex)
         {
             return new DelegateCommand((p) =>

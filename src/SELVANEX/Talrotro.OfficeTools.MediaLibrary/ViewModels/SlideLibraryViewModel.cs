@@ -8,7 +8,6 @@ using Talrotro.OfficeTools.Infrastructure.Office.Contracts;
 using Talrotro.OfficeTools.Infrastructure.Preferences;
 using Talrotro.OfficeTools.Infrastructure.Services.Contracts;
 using Talrotro.OfficeTools.MediaLibrary.Caching;
-using Talrotro.Util;
 using Talrotro.Util.ServiceAdapters;
 using Microsoft.Office.Interop.PowerPoint;
 

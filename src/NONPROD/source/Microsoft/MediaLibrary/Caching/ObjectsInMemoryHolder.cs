@@ -57,7 +57,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
             return false;
         }
 
-        public void insertItems(FileSystemInfo fileSystemInfo, ref ObservableCollection<ItemViewModel> items, string objectsDir_1, string objectsDir_2)
+        public void insertItems(FileSystemInfo fileSystemInfo, ref ObservableCollection<ItemViewModel> items, string objectsDir_1, string objectsDir_2 = null)
         {
             InfrastructureLogger.SafeWrite(TraceLevel.Info, "MediaLibrary: Preserving items in memory.");
 

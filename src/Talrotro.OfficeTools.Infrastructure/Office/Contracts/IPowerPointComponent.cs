@@ -1,0 +1,6 @@
+namespace Talrotro.OfficeTools.Infrastructure.Office.Contracts
+{
+    public interface IPowerPointComponent : IOfficeComponent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Talrotro.OfficeTools.Infrastructure.Preferences
+{
+    public class DocumentPreferences
+    {
+        public string DocumentPath { get; set; }
+    }
+}

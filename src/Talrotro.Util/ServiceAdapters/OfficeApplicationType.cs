@@ -1,0 +1,9 @@
+namespace Talrotro.Util.ServiceAdapters
+{
+    public enum OfficeApplicationType
+    {
+        PowerPoint,
+        Word,
+        WordDocument
+    }
+}
