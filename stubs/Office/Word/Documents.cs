@@ -14,6 +14,12 @@ namespace Microsoft.Office.Interop.Word
             this._application = application;
         }
 
+        // Adds a new, visible document.
+        public Document Add()
+        {
+            return this.Show(new Document(this, "Document" + (this._documents.Count + 1)), true);
+        }
+
         public Document Open(object FileName, object ReadOnly = null, object Visible = null)
         {
             var file = new FileInfo((string)FileName);
@@ -22,9 +28,13 @@ namespace Microsoft.Office.Interop.Word
                 throw new FileNotFoundException("The document cannot be found.", file.FullName);
             }
 
-            var document = new Document(this, file.Name);
+            return this.Show(new Document(this, file.Name), Visible == null || (bool)Visible);
+        }
+
+        private Document Show(Document document, bool visible)
+        {
             this._documents.Add(document);
-            if (Visible == null || (bool)Visible)
+            if (visible)
             {
                 this._application.ActiveDocument = document;
             }

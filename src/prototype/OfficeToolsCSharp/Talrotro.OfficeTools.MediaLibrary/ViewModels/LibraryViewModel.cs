@@ -469,7 +469,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 {
                     foreach (var file in directory.GetFiles(fileSearchPattern))
                     {
-                        if (!file.ToString().StartsWith(@"~")
+                        if (!file.Name.StartsWith(@"~")
                             && !fileInfos.ContainsKey(file.FullName)
                             && fileSearchPatterns.Contains("*" + file.Extension))
                         {

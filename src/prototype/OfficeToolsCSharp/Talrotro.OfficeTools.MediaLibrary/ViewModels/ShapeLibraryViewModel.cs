@@ -121,9 +121,13 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                     "PreferencesUpdated",
                     "PreferenceView",
                     obj =>
-                        this.LoadShapesAndImages(
-                            PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath,
-                            PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ImageFolderPath));
+                    {
+                        // The Logo Library reloads its own folders.
+                        var preferences = this is ILogoLibraryViewModel
+                            ? PreferencesManager.Instance.Preferences.LogoLibraryPreferences
+                            : PreferencesManager.Instance.Preferences.ShapeLibraryPreferences;
+                        this.LoadShapesAndImages(preferences.ShapeFolderPath, preferences.ImageFolderPath);
+                    });
             }
 
             // By default, load shapes and images.
