@@ -48,13 +48,13 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
             bool isRunningOutOfProcess = this.RunningOutOfProcess(wordComponent);
             ObservableCollection<ItemViewModel> items = this.Items;
             if (!isRunningOutOfProcess &&
-            MediaLibrary.Caching.SlidesInMemoryHolder.Instance.isInitialized(PreferencesManager.Instance.Preferences.SlideLibraryPreferences.TemplateFolderPath,PreferencesManager.Instance.Preferences.SlideLibraryPreferences.PresentationFolderPath) &&
-            MediaLibrary.Caching.SlidesInMemoryHolder.Instance.getItems(fileSystemInfo,ref items))
+            MediaLibrary.Caching.ShapesInMemoryHolder.Instance.isInitialized(PreferencesManager.Instance.Preferences.DocumentPreferences.DocumentPath, null) &&
+            MediaLibrary.Caching.ShapesInMemoryHolder.Instance.getItems(fileSystemInfo,ref items))
             {
                 this.Items = items;
                 return;
             }
-            else if (this.mediaCacheManager != null && this.mediaCacheManager.Deserialize(fileSystemInfo, ref items, OfficeApplicationType.Word))
+            else if (this.mediaCacheManager != null && this.mediaCacheManager.Deserialize(fileSystemInfo, ref items, OfficeApplicationType.WordDocument))
             {
                 this.Items = items;
                 foreach (var item  in Items)
