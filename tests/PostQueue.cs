@@ -37,7 +37,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             }
         }
 
-        // Runs the posted work; returns how many callbacks failed for want of WPF, which Mono lacks.
+        // Runs the posted work; returns how many callbacks failed for want of WPF's PresentationCore, which Mono lacks.
         public int Run()
         {
             return this.Build(() =>
@@ -49,7 +49,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
                     {
                         this._posted.Dequeue()();
                     }
-                    catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException || e is MissingMethodException)
+                    catch (FileNotFoundException)
                     {
                         wantOfWpf++;
                     }
