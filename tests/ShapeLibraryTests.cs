@@ -86,11 +86,18 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             // One thumbnail for each shape but the line; each stops at WPF's bitmaps.
             Assert.Equal(4, this._ui.Run());
             Assert.Equal(0, this._powerPoint.Presentations.Count);
-            Assert.True(File.Exists(shapes + @"\Cached\basic.pptx.cached"));
 
             var first = pane.Selections.Single();
             var second = this._ui.Build(() => new ShapeFileSystemViewModel(new FileInfo(file), (IPowerPointComponent)component, null));
             Assert.Same(first.Items, second.Items);
+
+            // A file not yet in memory is cached after its posted thumbnails.
+            var other = Path.Combine(shapes, "other.pptx");
+            Folders.WritePresentation(other, new[] { "sp" });
+            this._ui.Build(() => new ShapeFileSystemViewModel(new FileInfo(other), (IPowerPointComponent)component, null));
+            Assert.False(File.Exists(shapes + @"\Cached\other.pptx.cached"));
+            Assert.Equal(1, this._ui.Run());
+            Assert.True(File.Exists(shapes + @"\Cached\other.pptx.cached"));
         }
 
         [Fact]

@@ -50,11 +50,18 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             Assert.Equal(3, this._ui.Run());
             Assert.Null(this._powerPoint.ActivePresentation);
             Assert.Equal(0, this._powerPoint.Presentations.Count);
-            Assert.True(File.Exists(templates + @"\Cached\deck.pptx.cached"));
 
             var first = Assert.IsType<SlideFileSystemViewModel>(pane.Selections.Single());
             var second = this._ui.Build(() => new SlideFileSystemViewModel(new FileInfo(file), this._component));
             Assert.Same(first.Items, second.Items);
+
+            // A file not yet in memory is cached after its posted thumbnails.
+            var other = Path.Combine(templates, "other.pptx");
+            Folders.WritePresentation(other, new[] { "sp" });
+            this._ui.Build(() => new SlideFileSystemViewModel(new FileInfo(other), this._component));
+            Assert.False(File.Exists(templates + @"\Cached\other.pptx.cached"));
+            Assert.Equal(1, this._ui.Run());
+            Assert.True(File.Exists(templates + @"\Cached\other.pptx.cached"));
         }
     }
 }

@@ -555,7 +555,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 				}
 				if (this.mediaCacheManager != null)
 				{
-					this.mediaCacheManager.Serialize(base.FileSystemInfo, base.Items);
+					this.SynchronizationContext.Post(delegate(object a) { this.mediaCacheManager.Serialize(base.FileSystemInfo, base.Items); }, null);
 				}
 			}
 			if (!flag)

@@ -83,7 +83,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 presentation.Release();
                 if (this.mediaCacheManager != null)
                 {
-                    this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items);
+                    this.SynchronizationContext.Post(obj => this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items), null);
                 }
             }
 

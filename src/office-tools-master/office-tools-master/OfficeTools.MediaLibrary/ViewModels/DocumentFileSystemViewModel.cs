@@ -114,7 +114,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 document.Release();
                 if (this.mediaCacheManager != null)
                 {
-                    this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items);
+                    this.SynchronizationContext.Post(obj => this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items), null);
                 }
             }
             if (!isRunningOutOfProcess)
