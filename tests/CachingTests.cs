@@ -1,8 +1,11 @@
 namespace Talrotro.OfficeTools.MediaLibrary.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.IO;
+    using System.Linq;
+    using System.Runtime.Serialization.Formatters.Binary;
     using Talrotro.OfficeTools.MediaLibrary.Caching;
     using Talrotro.OfficeTools.MediaLibrary.ViewModels;
     using Talrotro.Util.ServiceAdapters;
@@ -53,23 +56,39 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
         }
 
         [Fact]
-        public void CacheIsWrittenAfterTheSourceAndNotUsedWhenMissingOrOlder()
+        public void CacheIsReadOnlyForItsOwnSourceWhenNotOlderAndHoldingItems()
         {
             var folders = new Folders();
             var source = new FileInfo(Path.Combine(folders.Folder("Shapes", "deck.pptx"), "deck.pptx"));
             var cache = new MediaCacheManager(source.DirectoryName + @"\Cached");
-            var items = new ObservableCollection<ItemViewModel>
+            Func<string, ObservableCollection<ItemViewModel>> itemsNamed = name => new ObservableCollection<ItemViewModel>
             {
-                new ItemViewModel { Name = "Slide1", ImageStream = new MemoryStream(new byte[] { 1 }), PreviewImageStream = new MemoryStream(new byte[] { 2 }) }
+                new ItemViewModel { Name = name, ImageStream = new MemoryStream(new byte[] { 1 }), PreviewImageStream = new MemoryStream(new byte[] { 2 }) }
             };
+            var items = itemsNamed("Slide1");
             var read = items;
             Assert.False(cache.Deserialize(source, ref read, OfficeApplicationType.PowerPoint));
 
             Assert.True(cache.Serialize(source, items));
-            var cacheFile = new FileInfo(source.DirectoryName + @"\Cached\deck.pptx.cached");
-            Assert.True(cacheFile.Exists);
+            var cacheFile = new FileInfo(Directory.GetFiles(folders.Root, "*.cached", SearchOption.AllDirectories).Single());
 
+            // The items are read back before the bitmaps, which need WPF; a source of the same name elsewhere has its own cache.
+            var sameName = new FileInfo(Path.Combine(folders.Folder("Other", "deck.pptx"), "deck.pptx"));
+            Assert.True(cache.Serialize(sameName, itemsNamed("Other")));
+            cache.Deserialize(source, ref read, OfficeApplicationType.PowerPoint);
+            Assert.Equal("Slide1", read.Single().Name);
+
+            read = items;
             cacheFile.LastWriteTime = source.LastWriteTime.AddMinutes(-1);
+            Assert.False(cache.Deserialize(source, ref read, OfficeApplicationType.PowerPoint));
+            Assert.Same(items, read);
+
+            // A cache file that holds other types is not read.
+            using (var stream = cacheFile.Create())
+            {
+                new BinaryFormatter().Serialize(stream, new List<string> { "Slide1" });
+            }
+
             Assert.False(cache.Deserialize(source, ref read, OfficeApplicationType.PowerPoint));
             Assert.Same(items, read);
         }

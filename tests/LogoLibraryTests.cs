@@ -9,6 +9,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
     using Talrotro.Util.ServiceAdapters;
     using Xunit;
     using PowerPoint = Microsoft.Office.Interop.PowerPoint;
+    using Word = Microsoft.Office.Interop.Word;
 
     public class LogoLibraryTests
     {
@@ -38,6 +39,14 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             container.UpdatePreferences();
             Assert.Equal(new[] { "logos.pptx" }, pane.Roots[0].Children.Select(child => child.Item.Name));
             Assert.Equal(new[] { "new.png" }, pane.Roots[1].Children.Select(child => child.Item.Name));
+
+            // In Word, where the container holds no PowerPoint, the trees come through the Word component.
+            var word = new Word.Application();
+            var wordContainer = new TestContainer()
+                .Register(word)
+                .Register<IWordComponent>(new SmartClientWordComponent(new SmartClientHostAdapter(word, this._ui, null)));
+            var wordPane = this._ui.Build(() => new LogoLibraryViewModel(wordContainer));
+            Assert.Equal(new[] { "logos.pptx" }, wordPane.Roots[0].Children.Select(child => child.Item.Name));
         }
     }
 }

@@ -68,9 +68,13 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             arrows.Children.First().IsChecked = false;
             Assert.Equal(new[] { "arrows.pptx" }, pane.Selections.Select(selection => selection.Text));
 
-            pane.Roots[1].Children.Single().IsChecked = true;
+            // Checked, unchecked and checked again before the posted work runs: selected once.
+            var logo = pane.Roots[1].Children.Single();
+            logo.IsChecked = true;
+            logo.IsChecked = false;
+            logo.IsChecked = true;
             this._ui.Run();
-            var image = Assert.IsType<ImageFileSystemViewModel>(pane.Selections.Last());
+            var image = Assert.Single(pane.Selections.OfType<ImageFileSystemViewModel>());
             Assert.Equal("logo", image.Text);
         }
 
@@ -95,9 +99,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             var other = Path.Combine(shapes, "other.pptx");
             Folders.WritePresentation(other, new[] { "sp" });
             this._ui.Build(() => new ShapeFileSystemViewModel(new FileInfo(other), (IPowerPointComponent)component, null));
-            Assert.False(File.Exists(shapes + @"\Cached\other.pptx.cached"));
+            Assert.Empty(Directory.GetFiles(this._folders.Root, "*other.pptx.*.cached", SearchOption.AllDirectories));
             Assert.Equal(1, this._ui.Run());
-            Assert.True(File.Exists(shapes + @"\Cached\other.pptx.cached"));
+            Assert.Single(Directory.GetFiles(this._folders.Root, "*other.pptx.*.cached", SearchOption.AllDirectories));
         }
 
         [Fact]
@@ -109,7 +113,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             this.StartPane(new Word.Application(), shapes, this._folders.Folder("Images"), out component);
 
             Assert.Equal(2, this._ui.Run());
-            Assert.True(File.Exists(shapes + @"\Cached\word.pptx.cached"));
+            Assert.Single(Directory.GetFiles(this._folders.Root, "*word.pptx.*.cached", SearchOption.AllDirectories));
 
             PowerPoint.Application rented = null;
             component.RentOfficeApplicationInstance<PowerPoint.Application>(app => rented = app);

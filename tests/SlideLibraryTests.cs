@@ -2,6 +2,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
 {
     using System.IO;
     using System.Linq;
+    using Talrotro.OfficeTools.Infrastructure.Common.Contracts;
     using Talrotro.OfficeTools.Infrastructure.Office.Types;
     using Talrotro.OfficeTools.Infrastructure.Preferences;
     using Talrotro.OfficeTools.MediaLibrary.ViewModels;
@@ -36,6 +37,10 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             Assert.Equal(new[] { "Templates", "Presentations" }, pane.Roots.Select(root => root.Text));
             Assert.Equal(new[] { "brand.potx" }, pane.Roots[0].Children.Select(child => child.Item.Name));
             Assert.Equal(new[] { "q1.ppt", "q2.pptx" }, pane.Roots[1].Children.Select(child => child.Item.Name));
+
+            // Built without a container, the pane reads the same folders through its own PowerPoint.
+            var ownPane = this._ui.Build(() => new SlideLibraryViewModel((IContainer)null));
+            Assert.Equal(new[] { "q1.ppt", "q2.pptx" }, ownPane.Roots[1].Children.Select(child => child.Item.Name));
         }
 
         [Fact]
@@ -44,7 +49,8 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             var templates = this._folders.Folder("Templates");
             var file = Path.Combine(templates, "deck.pptx");
             Folders.WritePresentation(file, new[] { "sp" }, new[] { "pic" }, new string[0]);
-            var pane = this.StartPane(templates, this._folders.Folder("Presentations"));
+            var presentations = this._folders.Folder("Presentations");
+            var pane = this.StartPane(templates, presentations);
 
             // One thumbnail a slide; each stops at WPF's bitmaps.
             Assert.Equal(3, this._ui.Run());
@@ -55,13 +61,20 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             var second = this._ui.Build(() => new SlideFileSystemViewModel(new FileInfo(file), this._component));
             Assert.Same(first.Items, second.Items);
 
+            // A file of the same name in the other folder is read on its own.
+            var sameName = Path.Combine(presentations, "deck.pptx");
+            Folders.WritePresentation(sameName, new[] { "sp" });
+            var third = this._ui.Build(() => new SlideFileSystemViewModel(new FileInfo(sameName), this._component));
+            Assert.NotSame(first.Items, third.Items);
+            Assert.Equal(1, this._ui.Run());
+
             // A file not yet in memory is cached after its posted thumbnails.
             var other = Path.Combine(templates, "other.pptx");
             Folders.WritePresentation(other, new[] { "sp" });
             this._ui.Build(() => new SlideFileSystemViewModel(new FileInfo(other), this._component));
-            Assert.False(File.Exists(templates + @"\Cached\other.pptx.cached"));
+            Assert.Empty(Directory.GetFiles(this._folders.Root, "*other.pptx.*.cached", SearchOption.AllDirectories));
             Assert.Equal(1, this._ui.Run());
-            Assert.True(File.Exists(templates + @"\Cached\other.pptx.cached"));
+            Assert.Single(Directory.GetFiles(this._folders.Root, "*other.pptx.*.cached", SearchOption.AllDirectories));
         }
     }
 }

@@ -17,11 +17,10 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             return this;
         }
 
+        // Like the host's container, fails for a service it does not hold.
         public T Resolve<T>()
         {
-            T instance;
-            this.TryResolve(out instance);
-            return instance;
+            return (T)this._services[typeof(T)];
         }
 
         public bool TryResolve<T>(out T instance)

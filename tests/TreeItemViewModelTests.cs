@@ -28,6 +28,16 @@ namespace Talrotro.OfficeTools.MediaLibrary.Tests
             first.IsChecked = false;
             second.IsChecked = false;
             Assert.False(folder.IsChecked);
+
+            // A partly checked sub-folder leaves its folder partly checked.
+            var subFolder = new TreeItemViewModel<FileSystemInfo> { Parent = folder };
+            var firstInSub = new TreeItemViewModel<FileSystemInfo> { Parent = subFolder };
+            subFolder.Children.Add(firstInSub);
+            subFolder.Children.Add(new TreeItemViewModel<FileSystemInfo> { Parent = subFolder });
+            folder.Children.Add(subFolder);
+            firstInSub.IsChecked = true;
+            Assert.Null(subFolder.IsChecked);
+            Assert.Null(folder.IsChecked);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 return;
 
             var count = Children.Where(child => child.IsChecked.HasValue && child.IsChecked.Value).Count();
-            var currentValue = count == 0 ? false : count == Children.Count ? true : (bool?)null;
+            var currentValue = count == 0 && Children.All(child => child.IsChecked.HasValue) ? false : count == Children.Count ? true : (bool?)null;
 
             if (_isChecked == currentValue)
                 return;

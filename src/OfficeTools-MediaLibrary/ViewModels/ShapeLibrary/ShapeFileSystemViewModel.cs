@@ -533,26 +533,22 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 					}
 					shapes2.Release();
 					slide2.Release();
-					bool flag3 = slideIndex == slideCount;
-					if (flag3)
-					{
-						internalShapes.Release();
-						internalSlides.Release();
-						internalSlideMaster.Release();
-						this.SynchronizationContext.Send(delegate(object a)
-						{
-							internalPresentation.Close();
-						}, null);
-						internalPresentation.Release();
-						slides2.Release();
-						this.SynchronizationContext.Send(delegate(object a)
-						{
-							presentation.Close();
-						}, null);
-						presentation.Release();
-					}
 					slideIndex++;
 				}
+				internalShapes.Release();
+				internalSlides.Release();
+				internalSlideMaster.Release();
+				this.SynchronizationContext.Send(delegate(object a)
+				{
+					internalPresentation.Close();
+				}, null);
+				internalPresentation.Release();
+				slides2.Release();
+				this.SynchronizationContext.Send(delegate(object a)
+				{
+					presentation.Close();
+				}, null);
+				presentation.Release();
 				if (this.mediaCacheManager != null)
 				{
 					this.SynchronizationContext.Post(delegate(object a) { this.mediaCacheManager.Serialize(base.FileSystemInfo, base.Items); }, null);

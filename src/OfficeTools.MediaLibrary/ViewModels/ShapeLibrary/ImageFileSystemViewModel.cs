@@ -141,9 +141,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
                             if (activeSlide != null)
                             {
                                 activeSlide.Release();
-                                slides.Release();
                                 activeSlide = null;
                             }
+                            slides.Release();
     
                             activePresentation.Release();
                         }
@@ -252,14 +252,14 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
         {
             try
             {
-                var metafile = Image.FromFile(metafilePath, true);
+                using (var metafile = Image.FromFile(metafilePath, true))
                 using (var bitmap = new Bitmap(metafile))
                 using (var graphics = Graphics.FromImage(bitmap))
                 {
                     graphics.Clear(Color.White);
                     graphics.DrawImage(metafile, 0, 0, metafile.Width, metafile.Height);
 
-                    var tempFilePath = Path.GetTempFileName() + ".png";
+                    var tempFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
                     bitmap.Save(tempFilePath, ImageFormat.Png);
 
                     var bitmapImage = new BitmapImage();

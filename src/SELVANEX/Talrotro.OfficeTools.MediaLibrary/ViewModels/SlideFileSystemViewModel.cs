@@ -70,17 +70,22 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 }
 
                 Slides slides = presentation.Slides;
-                for (int slideIndex = 1; slideIndex <= slides.Count; slideIndex++)
+                try
                 {
-                    Slide slide = slides[slideIndex];
-                    ItemViewModel slideVM = AddItemViewModel(slide, this.FileSystemInfo, this.SynchronizationContext, slide.Name, null, this.Items, slideIndex, 0);
-                    slideVM.Command = CreateDelegateCommand(pptComponent, slideVM, slideIndex);
-                    slide.Release();
+                    for (int slideIndex = 1; slideIndex <= slides.Count; slideIndex++)
+                    {
+                        Slide slide = slides[slideIndex];
+                        ItemViewModel slideVM = AddItemViewModel(slide, this.FileSystemInfo, this.SynchronizationContext, slide.Name, null, this.Items, slideIndex, 0);
+                        slideVM.Command = CreateDelegateCommand(pptComponent, slideVM, slideIndex);
+                        slide.Release();
+                    }
                 }
-
-                slides.Release();
-                this.SynchronizationContext.Send(obj => presentation.Close(), null);
-                presentation.Release();
+                finally
+                {
+                    slides.Release();
+                    this.SynchronizationContext.Send(obj => presentation.Close(), null);
+                    presentation.Release();
+                }
                 if (this.mediaCacheManager != null)
                 {
                     this.SynchronizationContext.Post(obj => this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items), null);

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Talrotro.OfficeTools.Infrastructure.Common.Contracts;
 using Talrotro.OfficeTools.Infrastructure.Common.Extensions;
 using Talrotro.OfficeTools.Infrastructure.Office.Contracts;
+using Talrotro.OfficeTools.Infrastructure.Office.Types;
 using Talrotro.OfficeTools.Infrastructure.Preferences;
 using Talrotro.OfficeTools.Infrastructure.Services.Contracts;
 using Talrotro.OfficeTools.MediaLibrary.Caching;
@@ -44,6 +45,8 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
 
             if (_app == null)
                 _app = new ApplicationClass();
+            if (_powerPointComponent == null)
+                _powerPointComponent = new SmartClientPowerPointComponent(new SmartClientHostAdapter(_app, SynchronizationContext, null));
 
             DeserializePreferences();
         }
@@ -61,7 +64,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
             var m_MediaFilePatterns = new[] { "*.ppt", "*.pot" };
             if (_powerPointComponent.OfficeVersion > 11)
             {
-                m_MediaFilePatterns = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potx", "*.odp" };
+                m_MediaFilePatterns = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
             }
 
             var templateRootFolder = CreateDirectoryInfo(templateFolderPath, m_MediaFilePatterns) ?? new TreeItemViewModel<FileSystemInfo>();

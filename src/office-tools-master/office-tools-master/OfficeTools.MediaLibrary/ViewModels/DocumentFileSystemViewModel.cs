@@ -106,12 +106,18 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                         e.Log(MethodInfo.GetCurrentMethod());
                     }
                 }, p => true);
-                documentVM = AddItemViewModel(document, this.FileSystemInfo, this.SynchronizationContext, document.Name, command, Items);
-                this.SynchronizationContext.Send(obj =>
+                try
                 {
-                    document.Close();
-                }, null);
-                document.Release();
+                    documentVM = AddItemViewModel(document, this.FileSystemInfo, this.SynchronizationContext, document.Name, command, Items);
+                }
+                finally
+                {
+                    this.SynchronizationContext.Send(obj =>
+                    {
+                        document.Close();
+                    }, null);
+                    document.Release();
+                }
                 if (this.mediaCacheManager != null)
                 {
                     this.SynchronizationContext.Post(obj => this.mediaCacheManager.Serialize(this.FileSystemInfo, this.Items), null);
@@ -172,20 +178,23 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
         {
             try
             {
-                System.IO.MemoryStream tempStream = new System.IO.MemoryStream();
-                Bitmap tempMetafileBitmap = new Bitmap(System.Drawing.Image.FromStream(metafileStream, true));
-                using (var g = System.Drawing.Graphics.FromImage(tempMetafileBitmap))
+                using (System.IO.MemoryStream tempStream = new System.IO.MemoryStream())
+                using (var metafileImage = System.Drawing.Image.FromStream(metafileStream, true))
+                using (Bitmap tempMetafileBitmap = new Bitmap(metafileImage))
                 {
+                    using (var g = System.Drawing.Graphics.FromImage(tempMetafileBitmap))
+                    {
+                    }
+                    tempMetafileBitmap.Save(tempStream, ImageFormat.Png);
+                    BitmapImage imageSource = new BitmapImage();
+                    imageSource.BeginInit();
+                    imageSource.StreamSource = tempStream;
+                    imageSource.CacheOption = BitmapCacheOption.OnLoad;
+                    imageSource.DecodePixelWidth = width;
+                    imageSource.EndInit();
+                    tempStream.Dispose();
+                    return imageSource;
                 }
-                tempMetafileBitmap.Save(tempStream, ImageFormat.Png);
-                BitmapImage imageSource = new BitmapImage();
-                imageSource.BeginInit();
-                imageSource.StreamSource = tempStream;
-                imageSource.CacheOption = BitmapCacheOption.OnLoad;
-                imageSource.DecodePixelWidth = width;
-                imageSource.EndInit();
-                tempStream.Dispose();
-                return imageSource;
             }
             catch (Exception e)
             {

@@ -11,7 +11,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Views
         #region CloseOnLostFocus
 
         public static readonly DependencyProperty CloseOnLostFocusProperty =
-                        DependencyProperty.RegisterAttached("CloseOnLostFocusProperty", typeof(bool), typeof(Exception),
+                        DependencyProperty.RegisterAttached("CloseOnLostFocus", typeof(bool), typeof(AttachedProperties),
                         new PropertyMetadata
                         {
                             PropertyChangedCallback = CloseOnLostFocusPropertyChanged
@@ -45,11 +45,11 @@ namespace Talrotro.OfficeTools.MediaLibrary.Views
             Expander expander = (Expander)o;
             if (expander.IsLoaded)
             {
-                UpdateExpanderArrow(expander, (bool)e.NewValue);
+                UpdateExpanderArrow(expander, !(bool)e.NewValue);
             }
             else
             {
-                expander.Loaded += ((x, y) => UpdateExpanderArrow(expander, (bool)e.NewValue));
+                expander.Loaded += ((x, y) => UpdateExpanderArrow(expander, !(bool)e.NewValue));
             }
         }
 
@@ -58,7 +58,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Views
             var toggle = GetVisualChild<ToggleButton>(expander);
             var border = GetVisualChild<Border>(toggle);
             var grid = (Grid)border.Child;
-            grid.ColumnDefinitions[0].Width = new GridLength(0, GridUnitType.Pixel);
+            grid.ColumnDefinitions[0].Width = visible ? GridLength.Auto : new GridLength(0, GridUnitType.Pixel);
         }
 
         public static T GetVisualChild<T>(this DependencyObject obj) where T : DependencyObject

@@ -69,12 +69,12 @@ namespace Talrotro.OfficeTools.MediaLibrary.Views
                 return;
             }
 
-            if (this._officeComponent != null)
+            if (disposing && this._officeComponent != null)
             {
                 this._officeComponent.Dispose();
             }
 
-            if (this._viewModel != null)
+            if (disposing && this._viewModel != null)
             {
                 this._viewModel.Dispose();
             }

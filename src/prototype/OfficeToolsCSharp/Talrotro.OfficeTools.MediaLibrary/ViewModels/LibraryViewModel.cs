@@ -167,7 +167,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                         x =>
                             {
                                 // Copy items.
-                                var items = new System.Collections.Generic.List<TreeItemViewModel<FileSystemInfo>>(newItems);
+                                var items = new System.Collections.Generic.List<TreeItemViewModel<FileSystemInfo>>(newItems.Distinct());
 
                                 // Start over again for the next set of files.
                                 newItems.Clear();
@@ -374,7 +374,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                         x =>
                         {
                             // Copy items.
-                            var items = new System.Collections.Generic.List<TreeItemViewModel<FileSystemInfo>>(newItems);
+                            var items = new System.Collections.Generic.List<TreeItemViewModel<FileSystemInfo>>(newItems.Distinct());
 
                             // Start over again for the next set of files.
                             newItems.Clear();
@@ -471,7 +471,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                     {
                         if (!file.Name.StartsWith(@"~")
                             && !fileInfos.ContainsKey(file.FullName)
-                            && fileSearchPatterns.Contains("*" + file.Extension))
+                            && fileSearchPatterns.Contains("*" + file.Extension, StringComparer.OrdinalIgnoreCase))
                         {
                             fileInfos[file.FullName] = file;
                         }

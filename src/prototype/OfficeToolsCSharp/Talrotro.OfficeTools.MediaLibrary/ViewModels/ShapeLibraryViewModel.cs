@@ -93,7 +93,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
 
             try
             {
-                this._pptApp = container.Resolve<Application>();
+                container.TryResolve(out this._pptApp);
                 if (this._pptApp != null)
                 {
                     this._powerPointComponent = container.Resolve<IPowerPointComponent>();
@@ -151,13 +151,13 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                         if ((int)this._powerPointComponent.OfficeVersion > 11)
                         {
                             fileExtensions = new[]
-                                             { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potx", "*.odp" };
+                                             { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
                         }
                     }
                     else if (this._officeApplicationType == OfficeApplicationType.Word)
                     {
                         fileExtensions = new[]
-                                         { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potx", "*.odp" };
+                                         { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
                     }
                 }
                 else if (this._pptApp != null)
@@ -165,7 +165,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                     okVersion = this._powerPointComponent.OfficeVersion;
                     if (okVersion > 11)
                     {
-                        fileExtensions = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potx", "*.odp" };
+                        fileExtensions = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
                     }
                     if (this._powerPointComponent != null)
                     {
@@ -176,7 +176,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 else if (this._wordApp != null)
                 {
                     double.TryParse(this._wordApp.Version, out okVersion);
-                    fileExtensions = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potx", "*.odp" };
+                    fileExtensions = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
                     if (this._wordComponent != null)
                     {
                         invokeOutOfProc = (bool)this._wordComponent.RunMacro("InvokeOutOfProc")

@@ -5,6 +5,8 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows.Media.Imaging;
 using Talrotro.OfficeTools.Infrastructure.Common.Extensions;
 using Talrotro.OfficeTools.MediaLibrary.ViewModels;
@@ -18,6 +20,22 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
         private BinaryFormatter bf = new BinaryFormatter();
         private SurrogateSelector ss = new SurrogateSelector();
 
+        // Lets the cache read back only the types it writes: the items, their image streams and their collection.
+        private class CachedTypesBinder : SerializationBinder
+        {
+            private static readonly Type[] cachedTypes =
+                { typeof(ObservableCollection<ItemViewModel>), typeof(ItemViewModel[]), typeof(ItemViewModel), typeof(MemoryStream) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (var cachedType in cachedTypes)
+                {
+                    if (cachedType.FullName == typeName) return cachedType;
+                }
+                throw new SerializationException("MediaLibrary: Not a cached type: " + typeName);
+            }
+        }
+
         public MediaCacheManager(string path)
         {
             this.cachePath = path;
@@ -28,6 +46,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
                 new StreamingContext(StreamingContextStates.All),
                 new ObservableCollectionSerializationSurrogate<ItemViewModel>());
             bf.SurrogateSelector = ss;
+            bf.Binder = new CachedTypesBinder();
         }
 
         private bool EnsureDirectoryExists(string path)
@@ -63,7 +82,12 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
 
         private string GetCacheFileName(FileSystemInfo fileSystemInfo)
         {
-            return cachePath + "\\"  + fileSystemInfo.Name + ".cached";
+            // The hash of the full path keeps apart sources of the same name in other folders.
+            using (var sha256 = SHA256.Create())
+            {
+                var pathHash = BitConverter.ToString(sha256.ComputeHash(Encoding.UTF8.GetBytes(fileSystemInfo.FullName))).Replace("-", string.Empty);
+                return cachePath + "\\"  + fileSystemInfo.Name + "." + pathHash + ".cached";
+            }
         }
 
         private bool ReconstructBitmaps(ref ObservableCollection<ItemViewModel> items)
@@ -110,36 +134,38 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
                 try
                 {
                     MemoryStream tmpStream = item.ImageStream as MemoryStream;
-                    MemoryStream ms = new MemoryStream(tmpStream.ToArray());
 
                     // necessary conversion to return noAlpha & RGB32 bitmaps
-                    System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(img);
-                    MemoryStream out_ms = new MemoryStream();
-                    bmp.Save(out_ms, System.Drawing.Imaging.ImageFormat.Png);
+                    using (MemoryStream ms = new MemoryStream(tmpStream.ToArray()))
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
+                    using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(img))
+                    {
+                        MemoryStream out_ms = new MemoryStream();
+                        bmp.Save(out_ms, System.Drawing.Imaging.ImageFormat.Png);
 
-                    item.Image = new BitmapImage();
-                    BitmapImage bmpBm = item.Image as BitmapImage;
-                    bmpBm.BeginInit();
-                    bmpBm.StreamSource = out_ms;
-                    bmpBm.CacheOption = BitmapCacheOption.OnLoad;
-                    bmpBm.DecodePixelWidth = 144;
-                    bmpBm.EndInit();
+                        item.Image = new BitmapImage();
+                        BitmapImage bmpBm = item.Image as BitmapImage;
+                        bmpBm.BeginInit();
+                        bmpBm.StreamSource = out_ms;
+                        bmpBm.CacheOption = BitmapCacheOption.OnLoad;
+                        bmpBm.DecodePixelWidth = 144;
+                        bmpBm.EndInit();
 
-                    item.PreviewImage = new BitmapImage();
-                    BitmapImage bmpPrv = item.PreviewImage as BitmapImage;
-                    bmpPrv.BeginInit();
-                    out_ms.Seek(0, SeekOrigin.Begin);
-                    bmpPrv.StreamSource = out_ms;
-                    bmpPrv.CacheOption = BitmapCacheOption.OnLoad;
-                    bmpPrv.DecodePixelWidth = 288;
-                    bmpPrv.EndInit();
+                        item.PreviewImage = new BitmapImage();
+                        BitmapImage bmpPrv = item.PreviewImage as BitmapImage;
+                        bmpPrv.BeginInit();
+                        out_ms.Seek(0, SeekOrigin.Begin);
+                        bmpPrv.StreamSource = out_ms;
+                        bmpPrv.CacheOption = BitmapCacheOption.OnLoad;
+                        bmpPrv.DecodePixelWidth = 288;
+                        bmpPrv.EndInit();
 
-                    // clean up
-                    tmpStream.Close();
-                    ms.Dispose();
-                    img.Dispose();
-                    bmp.Dispose();
+                        // clean up
+                        tmpStream.Close();
+                        ms.Dispose();
+                        img.Dispose();
+                        bmp.Dispose();
+                    }
                 }
                 catch (Exception e)
                 {

@@ -48,9 +48,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
         {
             InfrastructureLogger.SafeWrite(TraceLevel.Info, "MediaLibrary: Getting items  from memory.");
 
-            if (inMemItems.ContainsKey(fileSystemInfo.Name))
+            if (inMemItems.ContainsKey(fileSystemInfo.FullName))
             {
-                items = inMemItems[fileSystemInfo.Name];
+                items = inMemItems[fileSystemInfo.FullName];
                 return true;
             }
 
@@ -64,7 +64,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Caching
             lastObjects_1_DirUsed = objectsDir_1;
             lastObjects_2_DirUsed = objectsDir_2;
 
-            inMemItems[fileSystemInfo.Name] = items;
+            inMemItems[fileSystemInfo.FullName] = items;
         }
     }
 }
