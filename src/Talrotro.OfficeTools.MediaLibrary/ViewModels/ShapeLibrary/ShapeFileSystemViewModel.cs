@@ -27,9 +27,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 
 		private const int _sleepInterval = 50;
 
-		public ShapeFileSystemViewModel.PptShapeExtents AdjustPPTShapeExtents(double origWidth, double origHeight, double maxSize)
+		public PptShapeExtents AdjustPPTShapeExtents(double origWidth, double origHeight, double maxSize)
 		{
-			ShapeFileSystemViewModel.PptShapeExtents result = default(ShapeFileSystemViewModel.PptShapeExtents);
+			PptShapeExtents result = default(PptShapeExtents);
 			if (origWidth > origHeight)
 			{
 				double height = maxSize / origWidth * origHeight;
@@ -45,219 +45,196 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 			return result;
 		}
 
-		public ShapeFileSystemViewModel(FileSystemInfo fileSystemInfo, IPowerPointComponent _powerPointComponent, IWordComponent _wordComponent) : base(fileSystemInfo, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath)
+		public ShapeFileSystemViewModel(FileSystemInfo fileSystemInfo, IPowerPointComponent powerPointComponent, IWordComponent wordComponent) : base(fileSystemInfo, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath)
 		{
-			IOfficeComponent officeComponent = (IOfficeComponent)_powerPointComponent ?? _wordComponent;
-			bool flag = base.RunningOutOfProcess(officeComponent);
-			ObservableCollection<ItemViewModel> observableCollection = base.Items;
-			if (!flag && ShapesInMemoryHolder.Instance.isInitialized(PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ImageFolderPath) && ShapesInMemoryHolder.Instance.getItems(fileSystemInfo, ref observableCollection))
+			IOfficeComponent officeComponent = (IOfficeComponent)powerPointComponent ?? wordComponent;
+			bool isRunningOutOfProcess = base.RunningOutOfProcess(officeComponent);
+			ObservableCollection<ItemViewModel> items = base.Items;
+			if (!isRunningOutOfProcess && ShapesInMemoryHolder.Instance.isInitialized(PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ImageFolderPath) && ShapesInMemoryHolder.Instance.getItems(fileSystemInfo, ref items))
 			{
-				base.Items = observableCollection;
+				base.Items = items;
 				return;
 			}
-			Microsoft.Office.Interop.PowerPoint.Presentation presentation = null;
-			if (this.mediaCacheManager.Deserialize(fileSystemInfo, ref observableCollection, OfficeApplicationType.PowerPoint))
+			Presentation presentation = null;
+			if (this.mediaCacheManager.Deserialize(fileSystemInfo, ref items, OfficeApplicationType.PowerPoint))
 			{
-				base.Items = observableCollection;
-				using (System.Collections.Generic.IEnumerator<ItemViewModel> enumerator = base.Items.GetEnumerator())
+				base.Items = items;
+				foreach (ItemViewModel shapeVM in base.Items)
 				{
-					while (enumerator.MoveNext())
+					int sourceSlideIndex = shapeVM.SlideIndex;
+					int sourceShapeIndex = shapeVM.ShapeIndex;
+					DelegateCommand command = new DelegateCommand(delegate(object p)
 					{
-						ItemViewModel shapeVM = enumerator.Current;
-						int sourceSlideIndexZ = shapeVM.SlideIndex;
-						int sourceShapeIndexZ = shapeVM.ShapeIndex;
-						DelegateCommand command = new DelegateCommand(delegate(object p)
+						if (this.SelectionOnly)
 						{
-							if (this.SelectionOnly)
+							return;
+						}
+						if (wordComponent == null)
+						{
+							powerPointComponent.RentOfficeApplicationInstance<Application>(delegate(Application pptApp)
 							{
-								return;
-							}
-							if (_wordComponent == null)
-							{
-								_powerPointComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(delegate(Microsoft.Office.Interop.PowerPoint.Application pptApp)
+								if (pptApp.Visible == MsoTriState.msoTrue)
 								{
-									bool flag2 = pptApp.Visible == MsoTriState.msoTrue;
-									if (flag2)
+									Presentation activePresentation = pptApp.ActivePresentation;
+									if (activePresentation != null)
 									{
-										Microsoft.Office.Interop.PowerPoint.Presentation activePresentation = pptApp.ActivePresentation;
-										bool flag3 = activePresentation != null;
-										if (flag3)
+										Slides slides = null;
+										Slide slide = null;
+										Shapes shapes = null;
+										Slides sourceSlides = null;
+										Slide sourceSlide = null;
+										Shapes sourceShapes = null;
+										Shape sourceShape = null;
+										try
 										{
-											Slides slides = null;
-											Slide slide = null;
-											Shapes shapes = null;
-											Slides sourceSlides = null;
-											Slide sourceSlide = null;
-											Shapes sourceShapes = null;
-											Shape sourceShape = null;
-											try
+											slides = activePresentation.Slides;
+											slide = ((slides.Count > 0) ? (pptApp.ActiveWindow.View.Slide as Slide) : null);
+											if (slide != null)
 											{
-												slides = activePresentation.Slides;
-												slide = ((slides.Count > 0) ? (pptApp.ActiveWindow.View.Slide as Microsoft.Office.Interop.PowerPoint.Slide) : null);
-												bool flag4 = slide != null;
-												if (flag4)
-												{
-													shapes = slide.Shapes;
-													presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
-													sourceSlides = presentation.Slides;
-													sourceSlide = sourceSlides[sourceSlideIndexZ];
-													sourceShapes = sourceSlide.Shapes;
-													sourceShape = sourceShapes[sourceShapeIndexZ];
-													sourceShape.Copy();
-													Thread.Sleep(50);
-													shapes.PasteSpecial(PpPasteDataType.ppPasteEnhancedMetafile, MsoTriState.msoFalse, "", 0, "", MsoTriState.msoFalse);
-												}
+												shapes = slide.Shapes;
+												presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
+												sourceSlides = presentation.Slides;
+												sourceSlide = sourceSlides[sourceSlideIndex];
+												sourceShapes = sourceSlide.Shapes;
+												sourceShape = sourceShapes[sourceShapeIndex];
+												sourceShape.Copy();
+												Thread.Sleep(_sleepInterval);
+												shapes.PasteSpecial(PpPasteDataType.ppPasteEnhancedMetafile, MsoTriState.msoFalse, "", 0, "", MsoTriState.msoFalse);
 											}
-											catch (Exception e)
+										}
+										catch (Exception e)
+										{
+											e.Log(MethodBase.GetCurrentMethod());
+										}
+										finally
+										{
+											if (sourceSlides != null)
 											{
-												e.Log(MethodBase.GetCurrentMethod());
+												sourceSlides.Release();
 											}
-											finally
+											if (sourceSlide != null)
 											{
-												bool flag5 = sourceSlides != null;
-												if (flag5)
-												{
-													sourceSlides.Release();
-												}
-												bool flag6 = sourceSlide != null;
-												if (flag6)
-												{
-													sourceSlide.Release();
-												}
-												bool flag7 = sourceShapes != null;
-												if (flag7)
-												{
-													sourceShapes.Release();
-												}
-												bool flag8 = sourceShape != null;
-												if (flag8)
-												{
-													sourceShape.Release();
-												}
-												bool flag9 = shapes != null;
-												if (flag9)
-												{
-													shapes.Release();
-												}
-												bool flag10 = slide != null;
-												if (flag10)
-												{
-													slide.Release();
-												}
-												bool flag11 = slides != null;
-												if (flag11)
-												{
-													slides.Release();
-												}
-												activePresentation.Release();
-												bool flag12 = presentation != null;
-												if (flag12)
-												{
-													presentation.Close();
-													presentation.Release();
-												}
+												sourceSlide.Release();
+											}
+											if (sourceShapes != null)
+											{
+												sourceShapes.Release();
+											}
+											if (sourceShape != null)
+											{
+												sourceShape.Release();
+											}
+											if (shapes != null)
+											{
+												shapes.Release();
+											}
+											if (slide != null)
+											{
+												slide.Release();
+											}
+											if (slides != null)
+											{
+												slides.Release();
+											}
+											activePresentation.Release();
+											if (presentation != null)
+											{
+												presentation.Close();
+												presentation.Release();
 											}
 										}
 									}
-								});
-								return;
-							}
-							_wordComponent.RentOfficeApplicationInstance<Word.Application>(delegate(Word.Application wordApp)
-							{
-								bool visible = wordApp.Visible;
-								if (visible)
-								{
-									Word.Document activeDocument = wordApp.ActiveDocument;
-									bool flag2 = activeDocument != null;
-									if (flag2)
-									{
-										Microsoft.Office.Interop.PowerPoint.Slides sourceSlides = null;
-										Microsoft.Office.Interop.PowerPoint.Slide sourceSlide = null;
-										Microsoft.Office.Interop.PowerPoint.Shapes sourceShapes = null;
-										Microsoft.Office.Interop.PowerPoint.Shape sourceShape = null;
-										_wordComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(delegate(Microsoft.Office.Interop.PowerPoint.Application pptApp)
-										{
-											try
-											{
-												bool flag3 = activeDocument.ActiveWindow != null;
-												if (flag3)
-												{
-													presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
-													sourceSlides = presentation.Slides;
-													sourceSlide = sourceSlides[sourceSlideIndexZ];
-													sourceShapes = sourceSlide.Shapes;
-													sourceShape = sourceShapes[sourceShapeIndexZ];
-													sourceShape.Copy();
-													Thread.Sleep(50);
-													Word.Selection selection = activeDocument.ActiveWindow.Selection;
-													object placement = Type.Missing;
-													object link = Type.Missing;
-													object displayAsIcon = Type.Missing;
-													object dummy = Type.Missing;
-													object dataType = Word.WdPasteDataType.wdPasteEnhancedMetafile;
-													object iconIndex = Type.Missing;
-													object iconLabel = Type.Missing;
-													selection.PasteSpecial(ref placement, ref link, ref displayAsIcon, ref dummy, ref dataType, ref iconIndex, ref iconLabel);
-													activeDocument.ActiveWindow.Selection.ShapeRange.WrapFormat.Type = Word.WdWrapType.wdWrapInline;
-												}
-											}
-											catch (Exception e)
-											{
-												e.Log(MethodBase.GetCurrentMethod());
-											}
-											finally
-											{
-												bool flag4 = sourceSlides != null;
-												if (flag4)
-												{
-													sourceSlides.Release();
-												}
-												bool flag5 = sourceSlide != null;
-												if (flag5)
-												{
-													sourceSlide.Release();
-												}
-												bool flag6 = sourceShapes != null;
-												if (flag6)
-												{
-													sourceShapes.Release();
-												}
-												bool flag7 = sourceShape != null;
-												if (flag7)
-												{
-													sourceShape.Release();
-												}
-												activeDocument.Release();
-												bool flag8 = presentation != null;
-												if (flag8)
-												{
-													presentation.Close();
-													presentation.Release();
-												}
-											}
-										});
-									}
 								}
 							});
-						}, (object p) => true);
-						shapeVM.Command = command;
-					}
+							return;
+						}
+						wordComponent.RentOfficeApplicationInstance<Word.Application>(delegate(Word.Application wordApp)
+						{
+							if (wordApp.Visible)
+							{
+								Word.Document activeDocument = wordApp.ActiveDocument;
+								if (activeDocument != null)
+								{
+									Slides sourceSlides = null;
+									Slide sourceSlide = null;
+									Shapes sourceShapes = null;
+									Shape sourceShape = null;
+									wordComponent.RentOfficeApplicationInstance<Application>(delegate(Application pptApp)
+									{
+										try
+										{
+											if (activeDocument.ActiveWindow != null)
+											{
+												presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
+												sourceSlides = presentation.Slides;
+												sourceSlide = sourceSlides[sourceSlideIndex];
+												sourceShapes = sourceSlide.Shapes;
+												sourceShape = sourceShapes[sourceShapeIndex];
+												sourceShape.Copy();
+												Thread.Sleep(_sleepInterval);
+												Word.Selection selection = activeDocument.ActiveWindow.Selection;
+												object placement = Type.Missing;
+												object link = Type.Missing;
+												object displayAsIcon = Type.Missing;
+												object dummy = Type.Missing;
+												object dataType = Word.WdPasteDataType.wdPasteEnhancedMetafile;
+												object iconIndex = Type.Missing;
+												object iconLabel = Type.Missing;
+												selection.PasteSpecial(ref placement, ref link, ref displayAsIcon, ref dummy, ref dataType, ref iconIndex, ref iconLabel);
+												activeDocument.ActiveWindow.Selection.ShapeRange.WrapFormat.Type = Word.WdWrapType.wdWrapInline;
+											}
+										}
+										catch (Exception e)
+										{
+											e.Log(MethodBase.GetCurrentMethod());
+										}
+										finally
+										{
+											if (sourceSlides != null)
+											{
+												sourceSlides.Release();
+											}
+											if (sourceSlide != null)
+											{
+												sourceSlide.Release();
+											}
+											if (sourceShapes != null)
+											{
+												sourceShapes.Release();
+											}
+											if (sourceShape != null)
+											{
+												sourceShape.Release();
+											}
+											activeDocument.Release();
+											if (presentation != null)
+											{
+												presentation.Close();
+												presentation.Release();
+											}
+										}
+									});
+								}
+							}
+						});
+					}, (object p) => true);
+					shapeVM.Command = command;
 				}
 			}
 			else
 			{
-				Microsoft.Office.Interop.PowerPoint.Presentation internalPresentation = null;
+				Presentation internalPresentation = null;
 				Slides internalSlides = null;
 				Slide internalSlide = null;
 				Master internalSlideMaster = null;
 				Shapes internalShapes = null;
-				Slides slides2 = null;
+				Slides presentationSlides = null;
 				int slideCount = -1;
 				this.SynchronizationContext.Send(delegate(object obj)
 				{
 					try
 					{
-						officeComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(delegate(Microsoft.Office.Interop.PowerPoint.Application pptApp)
+						officeComponent.RentOfficeApplicationInstance<Application>(delegate(Application pptApp)
 						{
 							presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
 							internalPresentation = pptApp.Presentations.Add(MsoTriState.msoFalse);
@@ -268,8 +245,8 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 						e.Log(MethodBase.GetCurrentMethod());
 						return;
 					}
-					slides2 = presentation.Slides;
-					slideCount = slides2.Count;
+					presentationSlides = presentation.Slides;
+					slideCount = presentationSlides.Count;
 					internalSlides = internalPresentation.Slides;
 					if (internalSlides.Count == 0)
 					{
@@ -286,15 +263,15 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 				int slideIndex = 1;
 				while (slideIndex <= slideCount)
 				{
-					Slide slide2 = null;
-					Shapes shapes2 = null;
+					Slide presentationSlide = null;
+					Shapes presentationShapes = null;
 					int shapeCount = 0;
 					this.SynchronizationContext.Send(delegate(object a)
 					{
-						slide2 = slides2[slideIndex];
-						slideIndex = slide2.SlideIndex;
-						shapes2 = slide2.Shapes;
-						shapeCount = shapes2.Count;
+						presentationSlide = presentationSlides[slideIndex];
+						slideIndex = presentationSlide.SlideIndex;
+						presentationShapes = presentationSlide.Shapes;
+						shapeCount = presentationShapes.Count;
 					}, null);
 					int shapeIndex = 1;
 					while (shapeIndex <= shapeCount)
@@ -302,14 +279,14 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 						ItemViewModel shapeVM = null;
 						int sourceSlideIndex;
 						int sourceShapeIndex;
-						Microsoft.Office.Interop.PowerPoint.Shape shape = null;
-						Microsoft.Office.Interop.PowerPoint.Shape internalShape = null;
+						Shape shape = null;
+						Shape internalShape = null;
 						string itemName = null;
 						this.SynchronizationContext.Send(delegate(object a)
 						{
 							try
 							{
-								shape = shapes2[shapeIndex];
+								shape = presentationShapes[shapeIndex];
 								bool unsupportedType = shape.Type != MsoShapeType.msoAutoShape && shape.Type != MsoShapeType.msoPicture && shape.Type != MsoShapeType.msoGroup && shape.Type != MsoShapeType.msoTable;
 								if (unsupportedType)
 								{
@@ -320,29 +297,28 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 									try
 									{
 										shape.Copy();
-										Thread.Sleep(50);
+										Thread.Sleep(_sleepInterval);
 										internalShapes.PasteSpecial(PpPasteDataType.ppPasteEnhancedMetafile, MsoTriState.msoFalse, "", 0, "", MsoTriState.msoFalse);
-										ShapeFileSystemViewModel.PptShapeExtents pptShapeExtents = this.AdjustPPTShapeExtents((double)shape.Width, (double)shape.Height, internalSlideMaster.Height);
+										PptShapeExtents pptShapeExtents = this.AdjustPPTShapeExtents(shape.Width, shape.Height, internalSlideMaster.Height);
 										internalShape = internalShapes[1];
-										internalShape.Left = (float)((int)(internalSlideMaster.Width - pptShapeExtents.Width) / 2);
-										internalShape.Top = (float)((int)(internalSlideMaster.Height - pptShapeExtents.Height) / 2);
-										internalShape.Width = (float)((int)pptShapeExtents.Width);
-										internalShape.Height = (float)((int)pptShapeExtents.Height);
+										internalShape.Left = (int)(internalSlideMaster.Width - pptShapeExtents.Width) / 2;
+										internalShape.Top = (int)(internalSlideMaster.Height - pptShapeExtents.Height) / 2;
+										internalShape.Width = (int)pptShapeExtents.Width;
+										internalShape.Height = (int)pptShapeExtents.Height;
 										itemName = internalShape.Name;
 									}
-									catch (Exception e2)
+									catch (Exception e)
 									{
-										e2.Log(MethodBase.GetCurrentMethod());
+										e.Log(MethodBase.GetCurrentMethod());
 									}
 								}
 							}
-							catch (Exception e3)
+							catch (Exception e)
 							{
-								e3.Log(MethodBase.GetCurrentMethod());
+								e.Log(MethodBase.GetCurrentMethod());
 							}
 						}, null);
-						bool flag2 = internalShape != null;
-						if (flag2)
+						if (internalShape != null)
 						{
 							sourceShapeIndex = shapeIndex;
 							sourceSlideIndex = slideIndex;
@@ -353,16 +329,14 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 								{
 									return;
 								}
-								if (_wordComponent == null)
+								if (wordComponent == null)
 								{
-									_powerPointComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(delegate(Microsoft.Office.Interop.PowerPoint.Application pptApp)
+									powerPointComponent.RentOfficeApplicationInstance<Application>(delegate(Application pptApp)
 									{
-										bool flag4 = pptApp.Visible == MsoTriState.msoTrue;
-										if (flag4)
+										if (pptApp.Visible == MsoTriState.msoTrue)
 										{
-											Microsoft.Office.Interop.PowerPoint.Presentation activePresentation = pptApp.ActivePresentation;
-											bool flag5 = activePresentation != null;
-											if (flag5)
+											Presentation activePresentation = pptApp.ActivePresentation;
+											if (activePresentation != null)
 											{
 												Slides slides = null;
 												Slide slide = null;
@@ -374,9 +348,8 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 												try
 												{
 													slides = activePresentation.Slides;
-													slide = ((slides.Count > 0) ? (pptApp.ActiveWindow.View.Slide as Microsoft.Office.Interop.PowerPoint.Slide) : null);
-													bool flag6 = slide != null;
-													if (flag6)
+													slide = ((slides.Count > 0) ? (pptApp.ActiveWindow.View.Slide as Slide) : null);
+													if (slide != null)
 													{
 														shapes = slide.Shapes;
 														presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
@@ -385,7 +358,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 														sourceShapes = sourceSlide.Shapes;
 														sourceShape = sourceShapes[sourceShapeIndex];
 														sourceShape.Copy();
-														Thread.Sleep(50);
+														Thread.Sleep(_sleepInterval);
 														shapes.PasteSpecial(PpPasteDataType.ppPasteEnhancedMetafile, MsoTriState.msoFalse, "", 0, "", MsoTriState.msoFalse);
 													}
 												}
@@ -395,44 +368,36 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 												}
 												finally
 												{
-													bool flag7 = sourceSlides != null;
-													if (flag7)
+													if (sourceSlides != null)
 													{
 														sourceSlides.Release();
 													}
-													bool flag8 = sourceSlide != null;
-													if (flag8)
+													if (sourceSlide != null)
 													{
 														sourceSlide.Release();
 													}
-													bool flag9 = sourceShapes != null;
-													if (flag9)
+													if (sourceShapes != null)
 													{
 														sourceShapes.Release();
 													}
-													bool flag10 = sourceShape != null;
-													if (flag10)
+													if (sourceShape != null)
 													{
 														sourceShape.Release();
 													}
-													bool flag11 = shapes != null;
-													if (flag11)
+													if (shapes != null)
 													{
 														shapes.Release();
 													}
-													bool flag12 = slide != null;
-													if (flag12)
+													if (slide != null)
 													{
 														slide.Release();
 													}
-													bool flag13 = slides != null;
-													if (flag13)
+													if (slides != null)
 													{
 														slides.Release();
 													}
 													activePresentation.Release();
-													bool flag14 = presentation != null;
-													if (flag14)
+													if (presentation != null)
 													{
 														presentation.Close();
 														presentation.Release();
@@ -443,25 +408,22 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 									});
 									return;
 								}
-								_wordComponent.RentOfficeApplicationInstance<Word.Application>(delegate(Word.Application wordApp)
+								wordComponent.RentOfficeApplicationInstance<Word.Application>(delegate(Word.Application wordApp)
 								{
-									bool visible = wordApp.Visible;
-									if (visible)
+									if (wordApp.Visible)
 									{
 										Word.Document activeDocument = wordApp.ActiveDocument;
-										bool flag4 = activeDocument != null;
-										if (flag4)
+										if (activeDocument != null)
 										{
-											Microsoft.Office.Interop.PowerPoint.Slides sourceSlides = null;
-											Microsoft.Office.Interop.PowerPoint.Slide sourceSlide = null;
-											Microsoft.Office.Interop.PowerPoint.Shapes sourceShapes = null;
-											Microsoft.Office.Interop.PowerPoint.Shape sourceShape = null;
-											_wordComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(delegate(Microsoft.Office.Interop.PowerPoint.Application pptApp)
+											Slides sourceSlides = null;
+											Slide sourceSlide = null;
+											Shapes sourceShapes = null;
+											Shape sourceShape = null;
+											wordComponent.RentOfficeApplicationInstance<Application>(delegate(Application pptApp)
 											{
 												try
 												{
-													bool flag5 = activeDocument.ActiveWindow != null;
-													if (flag5)
+													if (activeDocument.ActiveWindow != null)
 													{
 														presentation = pptApp.Presentations.Open(fileSystemInfo.FullName, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
 														sourceSlides = presentation.Slides;
@@ -469,7 +431,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 														sourceShapes = sourceSlide.Shapes;
 														sourceShape = sourceShapes[sourceShapeIndex];
 														sourceShape.Copy();
-														Thread.Sleep(50);
+														Thread.Sleep(_sleepInterval);
 														Word.Selection selection = activeDocument.ActiveWindow.Selection;
 														object placement = Type.Missing;
 														object link = Type.Missing;
@@ -488,29 +450,24 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 												}
 												finally
 												{
-													bool flag6 = sourceSlides != null;
-													if (flag6)
+													if (sourceSlides != null)
 													{
 														sourceSlides.Release();
 													}
-													bool flag7 = sourceSlide != null;
-													if (flag7)
+													if (sourceSlide != null)
 													{
 														sourceSlide.Release();
 													}
-													bool flag8 = sourceShapes != null;
-													if (flag8)
+													if (sourceShapes != null)
 													{
 														sourceShapes.Release();
 													}
-													bool flag9 = sourceShape != null;
-													if (flag9)
+													if (sourceShape != null)
 													{
 														sourceShape.Release();
 													}
 													activeDocument.Release();
-													bool flag10 = presentation != null;
-													if (flag10)
+													if (presentation != null)
 													{
 														presentation.Close();
 														presentation.Release();
@@ -531,8 +488,8 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 						}
 						shapeIndex++;
 					}
-					shapes2.Release();
-					slide2.Release();
+					presentationShapes.Release();
+					presentationSlide.Release();
 					slideIndex++;
 				}
 				internalShapes.Release();
@@ -543,7 +500,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 					internalPresentation.Close();
 				}, null);
 				internalPresentation.Release();
-				slides2.Release();
+				presentationSlides.Release();
 				this.SynchronizationContext.Send(delegate(object a)
 				{
 					presentation.Close();
@@ -554,9 +511,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 					this.SynchronizationContext.Post(delegate(object a) { this.mediaCacheManager.Serialize(base.FileSystemInfo, base.Items); }, null);
 				}
 			}
-			if (!flag)
+			if (!isRunningOutOfProcess)
 			{
-				ShapesInMemoryHolder.Instance.insertItems(fileSystemInfo, ref observableCollection, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ImageFolderPath);
+				ShapesInMemoryHolder.Instance.insertItems(fileSystemInfo, ref items, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ImageFolderPath);
 			}
 		}
 	}
