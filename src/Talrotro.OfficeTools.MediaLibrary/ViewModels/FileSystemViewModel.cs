@@ -7,12 +7,6 @@ using Talrotro.OfficeTools.MediaLibrary.Caching;
 
 namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
 {
-    using System.IO;
-
-    using Talrotro.OfficeTools.Infrastructure.Common.Types;
-    using Talrotro.OfficeTools.Infrastructure.Office.Contracts;
-    using Talrotro.OfficeTools.MediaLibrary.Caching;
-
     // Represents a file or folder.
     public class FileSystemViewModel : NotifyPropertyChangedBase
     {

@@ -4,11 +4,6 @@ using Talrotro.OfficeTools.Infrastructure.Common.Types;
 
 namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
 {
-    using System;
-    using System.Windows.Input;
-
-    using Talrotro.OfficeTools.Infrastructure.Common.Types;
-
     [Serializable]
     public class ItemViewModel : NotifyPropertyChangedBase
     {
