@@ -93,7 +93,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
             }
         }
 
-        public ImageFileSystemViewModel(FileSystemInfo fileSystemInfo, IPowerPointComponent _powerPointComponent,IWordComponent _wordComponent)
+        public ImageFileSystemViewModel(FileSystemInfo fileSystemInfo, IPowerPointComponent powerPointComponent, IWordComponent wordComponent)
             : base(fileSystemInfo, PreferencesManager.Instance.Preferences.ShapeLibraryPreferences.ShapeFolderPath)
         {
             var extensionLength = fileSystemInfo.Extension != null ? fileSystemInfo.Extension.Length : 0;
@@ -102,9 +102,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
 
             viewModel.Command = new DelegateCommand(obj =>
             {
-                if (_wordComponent == null)
+                if (wordComponent == null)
                 {
-                    _powerPointComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(pptApp =>
+                    powerPointComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.PowerPoint.Application>(pptApp =>
                     {
                         if (pptApp.Visible != MsoTriState.msoTrue) return;
 
@@ -151,7 +151,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels.ShapeLibrary
                 }
                 else
                 {
-                    _wordComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.Word.Application>(wordApp =>
+                    wordComponent.RentOfficeApplicationInstance<Microsoft.Office.Interop.Word.Application>(wordApp =>
                     {
                         if (!wordApp.Visible) return;
 
