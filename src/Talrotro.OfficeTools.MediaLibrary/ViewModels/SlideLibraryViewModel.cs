@@ -61,16 +61,16 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
         {
             var templateFolderPath = PreferencesManager.Instance.Preferences.SlideLibraryPreferences.TemplateFolderPath;
             var presentationFolderPath = PreferencesManager.Instance.Preferences.SlideLibraryPreferences.PresentationFolderPath;
-            var m_MediaFilePatterns = new[] { "*.ppt", "*.pot" };
+            var mediaFilePatterns = new[] { "*.ppt", "*.pot" };
             if (_powerPointComponent.OfficeVersion > 11)
             {
-                m_MediaFilePatterns = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
+                mediaFilePatterns = new[] { "*.ppt", "*.pot", "*.pptx", "*.potx", "*.pptm", "*.potm", "*.odp" };
             }
 
-            var templateRootFolder = CreateDirectoryInfo(templateFolderPath, m_MediaFilePatterns) ?? new TreeItemViewModel<FileSystemInfo>();
+            var templateRootFolder = CreateDirectoryInfo(templateFolderPath, mediaFilePatterns) ?? new TreeItemViewModel<FileSystemInfo>();
             templateRootFolder.Text = "Templates";
 
-            var presentationRootFolder = CreateDirectoryInfo(presentationFolderPath, m_MediaFilePatterns) ?? new TreeItemViewModel<FileSystemInfo>();
+            var presentationRootFolder = CreateDirectoryInfo(presentationFolderPath, mediaFilePatterns) ?? new TreeItemViewModel<FileSystemInfo>();
             presentationRootFolder.Text = "Presentations";
 
             // Set the Roots with above folders
