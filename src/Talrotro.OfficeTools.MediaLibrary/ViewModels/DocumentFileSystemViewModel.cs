@@ -48,8 +48,8 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
             bool isRunningOutOfProcess = this.RunningOutOfProcess(wordComponent);
             ObservableCollection<ItemViewModel> items = this.Items;
             if (!isRunningOutOfProcess &&
-            MediaLibrary.Caching.ShapesInMemoryHolder.Instance.isInitialized(PreferencesManager.Instance.Preferences.DocumentPreferences.DocumentPath, null) &&
-            MediaLibrary.Caching.ShapesInMemoryHolder.Instance.getItems(fileSystemInfo,ref items))
+            ShapesInMemoryHolder.Instance.isInitialized(PreferencesManager.Instance.Preferences.DocumentPreferences.DocumentPath, null) &&
+            ShapesInMemoryHolder.Instance.getItems(fileSystemInfo,ref items))
             {
                 this.Items = items;
                 return;
@@ -124,7 +124,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 }
             }
             if (!isRunningOutOfProcess)
-                Caching.ShapesInMemoryHolder.Instance.insertItems(fileSystemInfo, ref items,
+                ShapesInMemoryHolder.Instance.insertItems(fileSystemInfo, ref items,
                     PreferencesManager.Instance.Preferences.DocumentPreferences.DocumentPath);
         }
 
