@@ -152,7 +152,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.Views
             this.DataContext = this._viewModel;
             this.comboBox.Visibility = Visibility.Visible;
             this.treeComboBox.Visibility = Visibility.Visible;
-            this.insertFromText.Visibility = Visibility.Visible; ;
+            this.insertFromText.Visibility = Visibility.Visible;
             this.expanderBorder.Visibility = Visibility.Visible;
             this.listBorder.Visibility = Visibility.Collapsed;
         }
