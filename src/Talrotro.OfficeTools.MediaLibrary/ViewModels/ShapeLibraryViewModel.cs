@@ -138,7 +138,6 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
         private void LoadShapesAndImages(string shapePath, string imagePath)
         {
             // Load the shape libraary view model.
-            var templatesRoot = shapePath;
             string[] fileExtensions = { "*.ppt", "*.pot" };
             var okVersion = 0d;
             var invokeOutOfProc = true;
@@ -195,7 +194,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 return;
             }
 
-            var templateRoot = CreateDirectoryInfo(templatesRoot, fileExtensions) ?? new TreeItemViewModel<FileSystemInfo>();
+            var templateRoot = CreateDirectoryInfo(shapePath, fileExtensions) ?? new TreeItemViewModel<FileSystemInfo>();
             templateRoot.Text = "Shapes";
 
             try
@@ -208,10 +207,9 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
             }
 
             // Load the image library view model.
-            var imageRoot = imagePath;
             var imageRootTreeItem = 
                 CreateDirectoryInfo(
-                    imageRoot,
+                    imagePath,
                     new[] { "*.jpg", "*.jpeg", "*.bmp", "*.png", "*.gif", "*.emf", "*.wmf" }) ?? new TreeItemViewModel<FileSystemInfo>();
             imageRootTreeItem.Text = "Images";
 
