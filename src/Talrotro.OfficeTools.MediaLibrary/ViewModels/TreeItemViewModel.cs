@@ -124,7 +124,7 @@ namespace Talrotro.OfficeTools.MediaLibrary.ViewModels
                 // Set child checkbox state
                 if (value != null)
                     foreach (var child in Children)
-                        child.IsChecked = ((bool)value);
+                        child.IsChecked = value;
                 _settingProperty = false;
 
                 OnPropertyChanged();
